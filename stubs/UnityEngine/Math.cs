@@ -15,7 +15,11 @@ namespace UnityEngine
         public static float SqrMagnitude(Vector3 v) => Dot(v, v);
         public static float Magnitude(Vector3 v) => MathF.Sqrt(Dot(v, v));
         public static float Distance(Vector3 a, Vector3 b) => Magnitude(a - b);
-        public static Vector3 Normalize(Vector3 v) => Magnitude(v) > 1e-5f ? v * (1 / Magnitude(v)) : default;
+        public static Vector3 Normalize(Vector3 v)
+        {
+            float m = Magnitude(v);
+            return m > 1e-5f ? v * (1 / m) : default;
+        }
         public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
     }
 
