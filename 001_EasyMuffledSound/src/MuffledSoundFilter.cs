@@ -43,7 +43,7 @@ namespace EasyMuffledSound
         public float SleepDistance = 15f;
         private List<Vector3> _trail = new();
         private bool _hasValidTrail = false;
-        private Vector3 _lastListerPosition;
+        private Vector3 _lastListenerPosition;
 
         private void Reset()
         {
@@ -85,7 +85,7 @@ namespace EasyMuffledSound
                     // Keeps only element 0 so the source slot survives for the next frame.
                     _trail.RemoveRange(1, _trail.Count - 1);
                 }
-                _lastListerPosition = currentPos;
+                _lastListenerPosition = currentPos;
                 return;
             }
 
@@ -108,7 +108,7 @@ namespace EasyMuffledSound
                         {
                             // The previous frame's listener position had sight of the last point,
                             // so it serves as the next corner around the obstacle.
-                            _trail.Add(_lastListerPosition);
+                            _trail.Add(_lastListenerPosition);
                             break;
                         }
                     }
@@ -164,7 +164,7 @@ namespace EasyMuffledSound
                 LowPassFilter.cutoffFrequency = FallbackCutoffFrequency;
             }
 
-            _lastListerPosition = currentPos;
+            _lastListenerPosition = currentPos;
         }
 
         /// <summary>
@@ -203,7 +203,7 @@ namespace EasyMuffledSound
                 Gizmos.DrawLine(_trail[i - 1], _trail[i]);
                 Gizmos.DrawCube(_trail[i], cubeSize);
             }
-            Gizmos.DrawLine(_trail[_trail.Count - 1], _lastListerPosition);
+            Gizmos.DrawLine(_trail[_trail.Count - 1], _lastListenerPosition);
         }
     }
 }
